@@ -17,7 +17,7 @@ public class SmallCleanTests
 
 	private readonly CommandManager manager = new CommandManager();
 
-	// Per drawing: the shapes that stay at a threshold of 5 (the first three exactly at it), and the ones that go.
+	// Per drawing: the shapes that stay at a threshold of 5 (those of size 5 exactly at it), and the ones that go.
 	private readonly Shape[][] kept =
 	{
 		new Shape[] { new LineShapeClass(0, 0, 3, 4), new PolylineClass(0, 0, 3, 0, 3, 2), new CircleShapeClass(5), new EllipseShapeClass(6) },
