@@ -25,7 +25,7 @@ static class Program
 				case null: break;
 				case "drawing": document.Drawings.Add(new Drawing()); break;
 				case "line": document.Drawings.Last().Shapes.Add(new LineShapeClass(n[0], n[1], n[2], n[3])); break;
-				case "polyline": document.Drawings.Last().Shapes.Add(new PolylineClass(n)); break;
+				case "polyline": document.Drawings.Last().Shapes.Add(new PolylineShapeClass(n)); break;
 				case "circle": document.Drawings.Last().Shapes.Add(new CircleShapeClass(n[0])); break;
 				case "arc": document.Drawings.Last().Shapes.Add(new ArcShapeClass(n[0])); break;
 				case "ellipse": document.Drawings.Last().Shapes.Add(new EllipseShapeClass(n[0])); break;

@@ -102,12 +102,12 @@ namespace RootPro.RootProCAD
 		double MajorRadius { get; }
 	}
 
-	public class PolylineClass : PolylineShape
+	public class PolylineShapeClass : PolylineShape
 	{
 		private readonly double[] points;
 
 		// x1, y1, x2, y2, ...
-		public PolylineClass(params double[] points)
+		public PolylineShapeClass(params double[] points)
 		{
 			this.points = points;
 		}
@@ -128,11 +128,11 @@ namespace RootPro.RootProCAD
 
 	public class LineShapeClass : LineShape
 	{
-		private readonly PolylineClass segment;
+		private readonly PolylineShapeClass segment;
 
 		public LineShapeClass(double x1, double y1, double x2, double y2)
 		{
-			segment = new PolylineClass(x1, y1, x2, y2);
+			segment = new PolylineShapeClass(x1, y1, x2, y2);
 		}
 
 		public double Length => segment.Length;

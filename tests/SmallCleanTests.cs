@@ -20,13 +20,13 @@ public class SmallCleanTests
 	// Per drawing: the shapes that stay at a threshold of 5 (those of size 5 exactly at it), and the ones that go.
 	private readonly Shape[][] kept =
 	{
-		new Shape[] { new LineShapeClass(0, 0, 3, 4), new PolylineClass(0, 0, 3, 0, 3, 2), new CircleShapeClass(5), new EllipseShapeClass(6) },
-		new Shape[] { new ArcShapeClass(5), new EllipseArcShapeClass(5), new PolylineClass(0, 0, 9, 0) },
+		new Shape[] { new LineShapeClass(0, 0, 3, 4), new PolylineShapeClass(0, 0, 3, 0, 3, 2), new CircleShapeClass(5), new EllipseShapeClass(6) },
+		new Shape[] { new ArcShapeClass(5), new EllipseArcShapeClass(5), new PolylineShapeClass(0, 0, 9, 0) },
 	};
 
 	private readonly Shape[][] small =
 	{
-		new Shape[] { new LineShapeClass(0, 0, 3, 3.9), new PolylineClass(0, 0, 2, 0, 2, 2.9), new CircleShapeClass(4.9) },
+		new Shape[] { new LineShapeClass(0, 0, 3, 3.9), new PolylineShapeClass(0, 0, 2, 0, 2, 2.9), new CircleShapeClass(4.9) },
 		new Shape[] { new ArcShapeClass(1), new EllipseShapeClass(4.9), new EllipseArcShapeClass(2), new LineShapeClass(1, 1, 2, 2) },
 	};
 

@@ -191,7 +191,7 @@ namespace RCAddInSmallCleanCS
 			{
 				return ((LineShape)shape).Length < cleanValue;
 			}
-			else if (shape.GetType().Name == "PolylineClass")
+			else if (shape.GetType().Name == "PolylineShapeClass")
 			{
 				return ((PolylineShape)shape).Length < cleanValue;
 			}
