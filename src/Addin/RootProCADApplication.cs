@@ -162,7 +162,6 @@ namespace RCAddInSmallCleanCS
 				ArrayList deleteShapeList = new ArrayList();
 
 				// 削除対象の図形を抽出
-				int shapeCount = drawing.Shapes.Count;
 				Shape shape = null;
 				while ((shape = drawing.Shapes.GetNextShape(shape)) != null)
 				{

@@ -145,8 +145,6 @@ namespace RCAddInSmallCleanCS
                 // いったん削除対象の小さい図形のリストを作成します
                 System.Collections.ArrayList list = new System.Collections.ArrayList();
 
-                int count_shapes = draw.Shapes.Count;
-
                 Shape shape = null;
                 while ((shape = draw.Shapes.GetNextShape(shape)) != null)
                 {
