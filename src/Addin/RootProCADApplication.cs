@@ -104,14 +104,13 @@ namespace RCAddInSmallCleanCS
 			// パラメータ毎に処理を行います
 			int parameterID = e.ParameterID;
 
-			ParameterItem param = command.GetParameterItemByID(parameterID);
-			DoubleParameterItem param1 = (DoubleParameterItem)param;
-			if (param1.IsEmpty == true)
+			DoubleParameterItem param = (DoubleParameterItem)command.GetParameterItemByID(parameterID);
+			if (param.IsEmpty == true)
 			{
 				return;
 			}
 
-			double cleanValue = param1.Value;
+			double cleanValue = param.Value;
 
 			if (cleanValue > 100)
 			{

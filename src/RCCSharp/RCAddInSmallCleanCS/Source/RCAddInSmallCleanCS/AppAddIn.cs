@@ -85,8 +85,7 @@ namespace RCAddInSmallCleanCS
             Command command = (Command)sender;
             int parameterID = e.ParameterID;
 
-            ParameterItem parameterItem = command.GetParameterItemByID(parameterID);
-            DoubleParameterItem parameterF = (DoubleParameterItem)parameterItem;
+            DoubleParameterItem parameterF = (DoubleParameterItem)command.GetParameterItemByID(parameterID);
 
             if (parameterF.IsEmpty == false)
             {
