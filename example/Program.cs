@@ -19,17 +19,17 @@ static class Program
 		foreach (string line in File.ReadAllLines(args[1]))
 		{
 			string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			double[] n = words.Skip(1).Select(word => double.Parse(word, CultureInfo.InvariantCulture)).ToArray();
+			double[] numbers = words.Skip(1).Select(word => double.Parse(word, CultureInfo.InvariantCulture)).ToArray();
 			switch (words.FirstOrDefault())
 			{
 				case null: break;
 				case "drawing": document.Drawings.Add(new Drawing()); break;
-				case "line": document.Drawings.Last().Shapes.Add(new LineShapeClass(n[0], n[1], n[2], n[3])); break;
-				case "polyline": document.Drawings.Last().Shapes.Add(new PolylineShapeClass(n)); break;
-				case "circle": document.Drawings.Last().Shapes.Add(new CircleShapeClass(n[0])); break;
-				case "arc": document.Drawings.Last().Shapes.Add(new ArcShapeClass(n[0])); break;
-				case "ellipse": document.Drawings.Last().Shapes.Add(new EllipseShapeClass(n[0])); break;
-				case "ellipsearc": document.Drawings.Last().Shapes.Add(new EllipseArcShapeClass(n[0])); break;
+				case "line": document.Drawings.Last().Shapes.Add(new LineShapeClass(numbers[0], numbers[1], numbers[2], numbers[3])); break;
+				case "polyline": document.Drawings.Last().Shapes.Add(new PolylineShapeClass(numbers)); break;
+				case "circle": document.Drawings.Last().Shapes.Add(new CircleShapeClass(numbers[0])); break;
+				case "arc": document.Drawings.Last().Shapes.Add(new ArcShapeClass(numbers[0])); break;
+				case "ellipse": document.Drawings.Last().Shapes.Add(new EllipseShapeClass(numbers[0])); break;
+				case "ellipsearc": document.Drawings.Last().Shapes.Add(new EllipseArcShapeClass(numbers[0])); break;
 				default: throw new FormatException("Unknown shape: " + line);
 			}
 		}
